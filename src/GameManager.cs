@@ -1,7 +1,6 @@
 using ExitGames.Client.Photon;
 using GAF.Core;
 using NiobiumStudios;
-using SimpleJSON;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -904,7 +903,10 @@ public class GameManager : MonoBehaviour
 
     void CreateSelectedCards()
     {
-        PhotonManager.instance.JoinRandomRoom();
+        if (onlineMultiplayerEnabled)
+            PhotonManager.instance.JoinRandomRoom();
+        else
+            CreatePlayerObject(PlayFabManager.instance.playFabID, PlayerType.Player);
 
         if (OnCardsSelected != null)
         {
@@ -1256,16 +1258,15 @@ public class GameManager : MonoBehaviour
             remainingBingosText.text = maxWinners + " BINGOS REMAINING";
 
             List<Player> duplicatePlayers = new List<Player>();
-            // Checks every pair of players once for a shared PlayFab ID. If the earlier player in
-            // the pair is the local player, that entry is queued. Otherwise the later entry is
-            // queued.
+            // Checks every pair of players once for a shared PlayFab ID, and queues the entry of
+            // the pair that is not the local player.
             for (int i = 0, curCount = players.Count; i < curCount; i++)
             {
                 for (int j = i + 1; j < curCount; j++)
                 {
                     if (players[i].playfabID == players[j].playfabID)
                     {
-                        duplicatePlayers.Add(players[i].playerType == PlayerType.Player ? players[i] : players[j]);
+                        duplicatePlayers.Add(players[i].playerType == PlayerType.Player ? players[j] : players[i]);
                     }
                 }
             }

@@ -376,7 +376,7 @@ public class PhotonManager : Photon.PunBehaviour
     private void CreatePlayerObjectForJoinedPlayer(string playFabId)
     {
         PrintLog("CreatePlayerObjectForJoinedPlayer > " + playFabId, Color.green);
-        GameManager.instance.CreatePlayerObject(playFabId, playFabId.Equals(PlayFabManager.instance.playFabID) ? PlayerType.Human : PlayerType.Player);
+        GameManager.instance.CreatePlayerObject(playFabId, playFabId.Equals(PlayFabManager.instance.playFabID) ? PlayerType.Player : PlayerType.Human);
         GameManager.instance.OnJoinedRoom();
     }
 
@@ -536,7 +536,7 @@ public class PhotonManager : Photon.PunBehaviour
         }
     }
 
-    public void ReportALLAboutPlayerBingo(string playFabID, float delay)
+    public void ReportALLAboutPlayerBingo(string playFabID, float delay = 0)
     {
         StartCoroutine(ReportALLAboutPlayerBingoDelayed(playFabID, delay));
     }

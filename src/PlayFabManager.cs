@@ -7,7 +7,6 @@ using Facebook.Unity;
 using PlayFab.ClientModels;
 using UnityEngine.SceneManagement;
 using PlayFab.Json;
-using Facebook.MiniJSON;
 
 public class PlayFabManager : MonoBehaviour {
 	
@@ -943,9 +942,9 @@ public class PlayFabManager : MonoBehaviour {
 		Debug.Log("GetLeaderboardAroundCurrentUserSuccess : " + leaderboardAroundPlayer.Count);
 
 		List<PlayerLeaderboardEntry> topPlayersLocalList = new List<PlayerLeaderboardEntry> ();
-		// This assigns the same list object rather than a copy. Removing the local player below
-		// also removes it from leaderboardAroundPlayer, which the later lookups search.
-		topPlayersLocalList = leaderboardAroundPlayer;
+		// A copy, so removing the local player below leaves it in leaderboardAroundPlayer, which
+		// the later lookups search.
+		topPlayersLocalList.AddRange (leaderboardAroundPlayer);
 		PlayerLeaderboardEntry localPlayer = topPlayersLocalList.Find (c => c.PlayFabId == playFabID);
 
 		// Remove with null is harmless if the local player is not in the fetched page.
