@@ -28,6 +28,8 @@ namespace Play
             Fill(sound);
             SoundSystem soundSystem = sound.gameObject.AddComponent<SoundSystem>();
             soundSystem.refBgAudioSource = sound.musicSource;
+            sound.musicSource.clip = AudioClip.Create("BackgroundMusic", 44100 * 60, 2, 44100, false);
+            sound.musicSource.loop = true;
             Fill(soundSystem);
             PlayFabManager playFab = Make<PlayFabManager>("PlayFabManager");
             playFab.playFabTitleID = "BINGO";
@@ -235,7 +237,8 @@ namespace Play
         /// <summary>
         /// Gives a game component what a scene file would: serialized strings, arrays and lists never null, and each
         /// empty GameObject, Transform or component field a child named after the field (labels "0"; *Animation fields
-        /// a GAF clip, *Clip/*Particle fields a particle system). "parent&lt;a b" puts fields a and b under field parent.
+        /// a GAF clip, *Clip/*Particle fields a particle system), each Sprite field a blank sprite of that name.
+        /// "parent&lt;a b" puts fields a and b under field parent.
         /// </summary>
         static void Fill(Component c, params string[] nesting)
         {
@@ -266,6 +269,12 @@ namespace Play
                 else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
                 else if (f.IsDefined(typeof(HideInInspector))) return;
+                else if (t == typeof(Sprite))
+                {
+                    Sprite s = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+                    s.name = f.Name;
+                    f.SetValue(c, s);
+                }
                 else if (t == typeof(GameObject) || t == typeof(Transform))
                 {
                     GameObject g = Make(f.Name, Place(f.Name));

@@ -1715,7 +1715,7 @@ public class GameManager : MonoBehaviour
     {
         if (!onlineMultiplayerEnabled)
         {
-            ProcessLocalWinner(true);
+            ReportWin(localPlayer);
         }
         else
         {

@@ -478,7 +478,7 @@ public class PlayFabManager : MonoBehaviour {
 		if (obj.ErrorMessage.Equals ("Name not available")) {
 			
 			string randomString = "_" + UnityEngine.Random.Range (0, 100);
-			string newName = FacebookManager.instance.fbFullName + randomString;
+			string newName = FacebookManager.instance.facebookName + randomString;
 			UpdateUserTitleDisplayName (newName);
 		}else{
 			GetCombinedAccountInfo();

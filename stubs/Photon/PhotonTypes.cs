@@ -37,7 +37,7 @@ namespace Photon
 
 public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered }
 
-public enum DisconnectCause { ExceptionOnConnect }
+public enum DisconnectCause { ExceptionOnConnect, DisconnectByServerTimeout }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }

@@ -9,6 +9,9 @@ public class AudioClip : Object
     public float length { get; }
     internal AudioClip(string name, float length) { this.name = name; this.length = length; }
 
+    /// <summary>A blank clip of that many samples (a scene's own clip asset, such as the background music).</summary>
+    public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip(name, (float)lengthSamples / frequency);
+
     /// <summary>Seconds of sound in a WAV file (0 when it can't be read).</summary>
     internal static float WavLength(string path)
     {
