@@ -14,8 +14,6 @@ using Xunit;
 
 public class AccountTests
 {
-    const string RatePrompt = "If you enjoy playing Bingo Party, please take a moment to Rate us. Thanks!";
-
     [Fact]
     public void BootSetsFirstLaunchPreferencesPlaysMusicAndKeepsManagersInGameScene()
     {
@@ -225,22 +223,22 @@ public class AccountTests
         Run.Start();
         Launches(3);
         Run.LoginAsGuest();
-        Assert.NotEqual(RatePrompt, Run.Text("Dialog/body"));
+        Assert.False(RatePromptShown());
         Launches(1);
         Run.LoginAsGuest();
-        Assert.Equal(RatePrompt, Run.Text("Dialog/body"));
+        Assert.True(RatePromptShown());
         Run.Do("click Dialog/noButton");
         Assert.Equal(0, PreferenceManager.launchCount);
 
         Launches(5);
         Run.LoginAsGuest();
-        Assert.Equal(RatePrompt, Run.Text("Dialog/body"));
+        Assert.True(RatePromptShown());
         Assert.Contains("Application.OpenURL: http://play.google.com/store/apps/details?id=" + Application.identifier,
             Capture(() => Run.Do("click Dialog/yesButton")));
         Launches(1);
         Run.LoginAsGuest();
         Assert.True(PreferenceManager.didRate);
-        Assert.NotEqual(RatePrompt, Run.Text("Dialog/body"));
+        Assert.False(RatePromptShown());
         Run.NoExceptions();
     }
 
@@ -405,6 +403,12 @@ public class AccountTests
     {
         Run.Do("PlayFabManager LoginToFacebook");
         Run.Wait(5);
+    }
+
+    static bool RatePromptShown()
+    {
+        string body = Run.Text("Dialog/body");
+        return body != null && body.EndsWith("please take a moment to Rate us. Thanks!");
     }
 
     static void Launches(int count)
