@@ -44,9 +44,9 @@ public class AccountTests
     public void GuestLoginMakesDeviceAccountWithStartingStatsAndShowsMainMenu()
     {
         Run.Start();
-        Assert.Contains("(new account)", Capture(() => Run.LoginAsGuest("Sam")));
+        Assert.Contains("(new account)", Run.Printed(() => Run.LoginAsGuest("Sam")));
         string id = PlayFabManager.instance.playFabID;
-        JsonElement account = Account(id);
+        JsonElement account = Run.Account(id);
         Assert.Equal(SystemInfo.deviceUniqueIdentifier, Field(account, "CustomId"));
         Assert.Equal("Sam", Field(account, "DisplayName"));
         foreach (string key in new[] { "playerXP", "wins", "gamePlayed", "cardsPlayed", "coinsSpent" })
@@ -61,7 +61,7 @@ public class AccountTests
         Assert.Equal("HOW MANY CARDS?", Run.Text("mainMenu/title"));
 
         Run.Restart();
-        Assert.Contains("(existing account)", Capture(() => Run.LoginAsGuest("Sam")));
+        Assert.Contains("(existing account)", Run.Printed(() => Run.LoginAsGuest("Sam")));
         Assert.Equal(id, PlayFabManager.instance.playFabID);
         Run.NoExceptions();
     }
@@ -70,8 +70,8 @@ public class AccountTests
     public void FacebookLoginPaysNewAccountThousandCoinsAndQueriesDeepLinkRequests()
     {
         Run.Start();
-        string output = WithAppLink("https://example.com/bingo?ref=notif&request_ids=111%2C222", () => Capture(LoginToFacebook));
-        JsonElement account = Account(PlayFabManager.instance.playFabID);
+        string output = WithAppLink("https://example.com/bingo?ref=notif&request_ids=111%2C222", () => Run.Printed(LoginToFacebook));
+        JsonElement account = Run.Account();
         Assert.Equal("100000000000001", Field(account, "FacebookId"));
         Assert.Equal("Jamie", Field(account, "DisplayName"));
         Assert.Equal(1500, account.GetProperty("Currency").GetProperty("CH").GetInt32());
@@ -97,7 +97,7 @@ public class AccountTests
         Run.Wait(0.1f);
         Assert.Equal("Account linked succesfully", Run.Text("Dialog/body"));
         Run.Wait(3);
-        JsonElement account = Account(PlayFabManager.instance.playFabID);
+        JsonElement account = Run.Account();
         Assert.Equal("100000000000001", Field(account, "FacebookId"));
         Assert.Equal("Jamie", Field(account, "DisplayName"));
         Assert.Equal("Facebook", PreferenceManager.loginType);
@@ -122,7 +122,7 @@ public class AccountTests
         Assert.Equal("Account is already claimed!", Run.Text("Dialog/body"));
         Run.Do("click Dialog/okButton");
         Assert.True(Run.Shown("pauseScreen/linkFacebookButton"));
-        Assert.Null(Field(Account(PlayFabManager.instance.playFabID), "FacebookId"));
+        Assert.Null(Field(Run.Account(), "FacebookId"));
         Run.NoExceptions();
     }
 
@@ -134,7 +134,7 @@ public class AccountTests
         Run.Do("GameManager SelectNumberOfCards 3");
         Run.Wait(2);
         Assert.Equal("14", Run.Text("creditsLabel"));
-        JsonElement account = Account(PlayFabManager.instance.playFabID);
+        JsonElement account = Run.Account();
         Assert.Equal(14, account.GetProperty("Currency").GetProperty("CR").GetInt32());
         Assert.Equal("1", Data(account, "gamePlayed"));
         Assert.Equal("3", Data(account, "cardsPlayed"));
@@ -153,7 +153,7 @@ public class AccountTests
         Assert.Equal("Looks like you ran out of Credits", Run.Text("Dialog/body"));
         Assert.Equal("Get Credits", Run.Text("Dialog/yesButton/label"));
         Assert.Equal("6", Run.Text("creditsLabel"));
-        Assert.Equal("0", Data(Account(PlayFabManager.instance.playFabID), "gamePlayed"));
+        Assert.Equal("0", Data(Run.Account(), "gamePlayed"));
         Run.Do("click Dialog/noButton");
         Run.Do("GameManager SelectNumberOfCards 3");
         Run.Wait(2);
@@ -185,7 +185,7 @@ public class AccountTests
         Run.Wait(1);
         Assert.Equal("3", Run.Text("xpLabel"));
         Assert.Equal("25", Run.Text("creditsLabel"));
-        JsonElement account = Account(PlayFabManager.instance.playFabID);
+        JsonElement account = Run.Account();
         Assert.Equal("200", Data(account, "playerXP"));
         Assert.Equal(25, account.GetProperty("Currency").GetProperty("CR").GetInt32());
         Run.NoExceptions();
@@ -234,7 +234,7 @@ public class AccountTests
         Run.LoginAsGuest();
         Assert.True(RatePromptShown());
         Assert.Contains("Application.OpenURL: http://play.google.com/store/apps/details?id=" + Application.identifier,
-            Capture(() => Run.Do("click Dialog/yesButton")));
+            Run.Printed(() => Run.Do("click Dialog/yesButton")));
         Launches(1);
         Run.LoginAsGuest();
         Assert.True(PreferenceManager.didRate);
@@ -271,8 +271,8 @@ public class AccountTests
         Run.Wait(1);
         Run.Do("FacebookManager GetProfileInfo");
         Run.Wait(1);
-        Assert.Equal("Jamie", Field(Account(PlayFabManager.instance.playFabID), "DisplayName"));
-        string output = Capture(() =>
+        Assert.Equal("Jamie", Field(Run.Account(), "DisplayName"));
+        string output = Run.Printed(() =>
         {
             Run.Do("PlayFabManager GetOpponentsNameAndFacebookIDFromPlayFab 5EED000000000001");
             Run.Wait(1);
@@ -287,7 +287,7 @@ public class AccountTests
         Run.Start("--platform", "WebGLPlayer");
         Run.LoginAsGuest();
         Assert.Contains("Application.ExternalEval: window.open(\"http://twitter.com/intent/tweet?text=Hey+check+this+Bingo+out",
-            Capture(() => Run.Do("uiGameOverScreen Tweet")));
+            Run.Printed(() => Run.Do("uiGameOverScreen Tweet")));
         Run.NoExceptions();
     }
 
@@ -325,7 +325,7 @@ public class AccountTests
             { "100000000000002", "5EED000000000001" }, { "100000000000003", "5EED000000000002" }, { "100000000000004", "5EED000000000005" }
         }, PlayFabManager.instance.facebookFriendsData);
 
-        string output = Capture(() =>
+        string output = Run.Printed(() =>
         {
             Run.Do("PlayFabManager GetOneSignalIDFromPlayFabID 5EED000000000001");
             Run.Do("PlayFabManager GetOneSignalIDFromPlayFabID 5EED000000000003");
@@ -370,7 +370,7 @@ public class AccountTests
         Assert.False(Run.Shown("Dialog/dialogPanel"));
 
         Run.LoginAsGuest("Alice");
-        string name = Field(Account(PlayFabManager.instance.playFabID), "DisplayName");
+        string name = Field(Run.Account(), "DisplayName");
         Assert.NotEqual("Alice", name);
         Assert.Matches(@"_\d{1,2}$", name);
         Assert.True(Run.Shown("mainMenu"));
@@ -380,7 +380,7 @@ public class AccountTests
         File.Delete(Path.Combine(Run.dataDir, "device_id"));
         Run.Restart();
         LoginToFacebook();
-        Assert.Matches(@"^Jamie_\d{1,2}$", Field(Account(PlayFabManager.instance.playFabID), "DisplayName"));
+        Assert.Matches(@"^Jamie_\d{1,2}$", Field(Run.Account(), "DisplayName"));
         Assert.True(Run.Shown("mainMenu"));
         Run.NoExceptions();
     }
@@ -391,7 +391,7 @@ public class AccountTests
         Run.Start();
         string[] Queried(string link)
         {
-            return WithAppLink(link, () => InvitationIds(Capture(LoginToFacebook)));
+            return WithAppLink(link, () => InvitationIds(Run.Printed(LoginToFacebook)));
         }
         Assert.Equal(new[] { "1" }, Queried("https://example.com/bingo?ref=notif&request_ids=1%252C2%252C3"));
         Assert.Equal(new[] { "5", "4", "3" }, Queried("https://example.com/bingo?ref=notif&request_ids=1%2C2%2C3%2C4%2C5"));
@@ -417,22 +417,6 @@ public class AccountTests
             Run.Restart();
     }
 
-    static string Capture(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
-
     static T WithAppLink<T>(string link, Func<T> action)
     {
         Environment.SetEnvironmentVariable("FB_APP_LINK", link);
@@ -449,12 +433,6 @@ public class AccountTests
     static string[] InvitationIds(string output)
     {
         return Regex.Matches(output, @"invitationCallback .*?/(\w+)_100000000000001").Select(m => m.Groups[1].Value).ToArray();
-    }
-
-    static JsonElement Account(string playFabId)
-    {
-        JsonElement accounts = JsonDocument.Parse(File.ReadAllText(Path.Combine(Run.dataDir, "playfab.json"))).RootElement;
-        return accounts.EnumerateArray().First(a => a.GetProperty("PlayFabId").GetString() == playFabId);
     }
 
     static string Field(JsonElement account, string name)

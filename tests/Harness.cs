@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
 using Play;
 using UnityEngine;
 using Xunit;
@@ -68,4 +69,29 @@ public static class Run
     }
 
     public static void NoExceptions() { Assert.Empty(EngineHost.exceptions); }
+
+    /// <summary>What the program prints while the action runs.</summary>
+    public static string Printed(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
+    /// <summary>The backend's record of the logged-in player (or of playFabId), as kept in playfab.json.</summary>
+    public static JsonElement Account(string playFabId = null)
+    {
+        playFabId = playFabId ?? PlayFabManager.instance.playFabID;
+        using (JsonDocument records = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataDir, "playfab.json"))))
+            return records.RootElement.EnumerateArray().First(a => a.GetProperty("PlayFabId").GetString() == playFabId).Clone();
+    }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
@@ -10,13 +9,6 @@ using Xunit;
 public class RoundTests
 {
     static GameManager Gm { get { return GameManager.instance; } }
-
-    static StringWriter CaptureLog()
-    {
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        return log;
-    }
 
     /// <summary>A guest pays for the cards; the room is joined and the cards dealt, the countdown runs.</summary>
     static void Pay(int cards, params string[] options)
@@ -77,15 +69,9 @@ public class RoundTests
         return Gm.players.FindAll(p => p.playerType == PlayerType.AI);
     }
 
-    static JsonElement Account()
-    {
-        using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(Run.dataDir, "playfab.json"))))
-            return doc.RootElement.EnumerateArray().First(a => a.GetProperty("PlayFabId").GetString() == PlayFabManager.instance.playFabID).Clone();
-    }
-
     static string Data(string key)
     {
-        return Account().GetProperty("Data").GetProperty(key).GetProperty("Value").GetString();
+        return Run.Account().GetProperty("Data").GetProperty(key).GetProperty("Value").GetString();
     }
 
     static int Stock(WildCardType type)
@@ -193,8 +179,7 @@ public class RoundTests
         Run.Do("Card_1 GiveRandomWildCard DoublePayout");
         Assert.Equal("DOUBLEPAYOUT", Run.Text("Card_1/wildCardTextLabel"));
         Claim(1, line);
-        StringWriter log = CaptureLog();
-        WaitFor(() => Run.Shown("gameOverScreen"));
+        string log = Run.Printed(() => WaitFor(() => Run.Shown("gameOverScreen")));
         Assert.True(Run.Shown("wonObject"));
         Assert.False(Run.Shown("lostObject"));
         Assert.Equal("1", Run.Text("uiGameOverScreen/standingLabel"));
@@ -205,14 +190,14 @@ public class RoundTests
         Assert.True(Run.Shown("twoXCoinRewardIcon"));
         Assert.False(Run.Shown("twoXCreditRewardIcon") || Game.giveWildCardDoublePayout);
         Assert.True(PhotonNetwork.connected);
-        Assert.DoesNotContain("showing video ad", log.ToString());
+        Assert.DoesNotContain("showing video ad", log);
 
-        Run.Wait(2.1f);
+        log = Run.Printed(() => Run.Wait(2.1f));
         Assert.False(PhotonNetwork.connected);
-        Assert.Contains("Unity Ads: showing video ad", log.ToString());
+        Assert.Contains("Unity Ads: showing video ad", log);
         Assert.Equal("600", Run.Text("topPanel/coinsLabel"));
         Assert.Equal("23", Run.Text("topPanel/creditsLabel"));
-        JsonElement currency = Account().GetProperty("Currency");
+        JsonElement currency = Run.Account().GetProperty("Currency");
         Assert.Equal(600, currency.GetProperty("CH").GetInt32());
         Assert.Equal(23, currency.GetProperty("CR").GetInt32());
         Assert.Equal("1", Data("wins"));
@@ -232,15 +217,16 @@ public class RoundTests
         Claim(1, line);
         WaitFor(() => Run.Shown("gameOverScreen"));
         Run.Wait(2.5f);
-        StringWriter log = CaptureLog();
-
-        Run.Do("uiGameOverScreen Invite");
-        Run.Do("uiGameOverScreen Share");
-        Run.Do("uiGameOverScreen Tweet");
-        Run.Wait(1);
-        Assert.Contains("Facebook app request \"Come Play Bingo with me\" to ", log.ToString());
-        Assert.Contains("Facebook share ", log.ToString());
-        Assert.Contains("Twitter: @bingo_player tweets \"Hey check this Bingo out https://example.com/bingo #Bingo\"", log.ToString());
+        string log = Run.Printed(() =>
+        {
+            Run.Do("uiGameOverScreen Invite");
+            Run.Do("uiGameOverScreen Share");
+            Run.Do("uiGameOverScreen Tweet");
+            Run.Wait(1);
+        });
+        Assert.Contains("Facebook app request \"Come Play Bingo with me\" to ", log);
+        Assert.Contains("Facebook share ", log);
+        Assert.Contains("Twitter: @bingo_player tweets \"Hey check this Bingo out https://example.com/bingo #Bingo\"", log);
 
         GameManager before = Gm;
         Run.Do("uiGameOverScreen Retry");

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text.Json;
 using Play;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,19 +15,11 @@ public class ScreenTests
     /// <summary>What the program prints while the commands run.</summary>
     static string Printed(params string[] commands)
     {
-        StringWriter output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try
+        return Run.Printed(() =>
         {
             foreach (string command in commands)
                 Run.Do(command);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
+        });
     }
 
     /// <summary>The app goes to the background and comes back that many seconds later.</summary>
@@ -44,10 +34,7 @@ public class ScreenTests
 
     static int KeptCredits()
     {
-        using (JsonDocument records = JsonDocument.Parse(File.ReadAllText(Path.Combine(Run.dataDir, "playfab.json"))))
-            return records.RootElement.EnumerateArray()
-                .First(a => a.GetProperty("PlayFabId").GetString() == PlayFabManager.instance.playFabID)
-                .GetProperty("Currency").GetProperty("CR").GetInt32();
+        return Run.Account().GetProperty("Currency").GetProperty("CR").GetInt32();
     }
 
     /// <summary>Pays for one card, draws the four numbers of its middle row first, daubs them and claims.</summary>
