@@ -130,6 +130,7 @@ namespace Play
                 "wildCardObjectsParentRoot<wildCardObjectsParent useWildCardSprite wildCardLoader getBoostersButton",
                 "wildCardObjectsParent<star1Sprite star2Sprite star3Sprite");
             gm.winPatternScreen.SetActive(false);
+            gm.boardSwapButton.transform.eulerAngles = new Vector3(0, 0, 180);
             gm.pauseScreenStatusText.text = "PAUSED";
             UIGameOverScreen over = gm.uiGameOverScreen;
             GameObject[] captioned = { over.wonObject, over.lostObject, over.twitterButton, gm.doubleRewardPanel, gm.winPatternScreen, gm.linkFacebookButton, gm.getBoostersButton, gm.uiStore.creditsTab, gm.uiStore.coinsTab, gm.uiStore.boostersTab };
@@ -149,7 +150,6 @@ namespace Play
             particles.star1Clip = gm.star1Clip;
             particles.star2Clip = gm.star2Clip;
             particles.star3Clip = gm.star3Clip;
-            particles.wildCardParticle = gm.wildCardParticle;
             particles.uiCamera = gm.uiCamera;
             particles.particleCamera = particles.gameObject.AddComponent<Camera>();
             Fill(particles);

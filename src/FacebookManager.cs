@@ -352,20 +352,25 @@ public class FacebookManager : MonoBehaviour
 			}
 			else if (Game.currentPlantform == CurrentPlantform.Ios)
 			{
-				// CaptureScreenshot finishes at the end of the frame, so this read can get an
-				// older file or none.
-				ScreenCapture.CaptureScreenshot("Screenshot");
-
-				string path = Path.Combine(Application.persistentDataPath, "Screenshot.png");
-
-				var bytes = File.ReadAllBytes(path);
-				Texture2D screenTex = new Texture2D(Screen.width, Screen.height
-									, TextureFormat.RGB24, false);
-
-				screenTex.LoadImage(bytes);
-				ShareScreenShot(screenTex);
+				ScreenCapture.CaptureScreenshot("Screenshot.png");
+				StartCoroutine(ShareCapturedScreenshot());
 			}
 		}
+	}
+
+	IEnumerator ShareCapturedScreenshot()
+	{
+		// CaptureScreenshot writes the file at the end of the frame, so it is read on the next one.
+		yield return null;
+
+		string path = Path.Combine(Application.persistentDataPath, "Screenshot.png");
+
+		var bytes = File.ReadAllBytes(path);
+		Texture2D screenTex = new Texture2D(Screen.width, Screen.height
+							, TextureFormat.RGB24, false);
+
+		screenTex.LoadImage(bytes);
+		ShareScreenShot(screenTex);
 	}
 
 	void ShareScreenShot(Texture2D screenShot)

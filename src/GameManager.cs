@@ -455,6 +455,7 @@ public class GameManager : MonoBehaviour
         {
             DialogBox.HideLoadingScreen();
             StopAllCoroutines();
+            CancelInvoke("CreateSelectedCards");
             Debug.Log("OnDisconnectedFromPhoton returning money " + Game.chipsDeductedWhenGameWasPaused);
             CurrencyManager.instance.AddCredits(Game.chipsDeductedWhenGameWasPaused);
             DialogBox.Show("Alert",

@@ -37,14 +37,14 @@ public class UIGameOverScreen : MonoBehaviour {
     public void Init(bool won, int standing = 0)
     {
         SoundManager.instance.PlayOneShot(won ? AudioClips.Applause : AudioClips.Boo);
+        // The sound plays on every Init. The results run once: only from GameScene, and not while
+        // they are already pending, so a second Init neither schedules nor changes them.
+        if (GameManager.instance.currentGameState != InGameState.GameScene || IsInvoking("ProcessGameOver"))
+            return;
         twoXCoinRewardIcon.SetActive(false);
         twoXCreditRewardIcon.SetActive(false);
         this.won = won;
         this.standing = standing;
-        // Sound and fields are set regardless of state. The results only run from GameScene, and
-        // ProcessGameOver switches to ResultScreen, so a second Init does not award twice.
-        if (GameManager.instance.currentGameState != InGameState.GameScene)
-            return;
         Invoke("ProcessGameOver", 2.0f);
     }
 

@@ -284,6 +284,15 @@ public class AccountTests
         Assert.Single(Regex.Matches(output, "Facebook notification to 100000000000002: Greetings Alice. Let's play Bingo"));
         Assert.Contains("Facebook photo posted by 100000000000001", output);
 
+        Run.Start("--platform", "IPhonePlayer");
+        LoginToFacebook();
+        Assert.Contains("Facebook photo posted by 100000000000001", Run.Printed(() =>
+        {
+            Run.Do("FacebookManager ShareScreenshot");
+            Run.Wait(1);
+        }));
+        Run.NoExceptions();
+
         Run.Start("--platform", "WebGLPlayer");
         Run.LoginAsGuest();
         Assert.Contains("Application.ExternalEval: window.open(\"http://twitter.com/intent/tweet?text=Hey+check+this+Bingo+out",

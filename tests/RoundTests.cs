@@ -508,6 +508,7 @@ public class RoundTests
         Gm.ReportWin(me);
         Assert.Equal("3rd", me.standingLabel.text);
         Assert.Equal("0 BINGO REMAINING", Run.Text("remainingBingosText"));
+        Gm.ReportWin(ai[2]);
         Run.Wait(2.1f);
         Assert.True(Run.Shown("wonObject"));
         Assert.Equal("3", Run.Text("uiGameOverScreen/standingLabel"));

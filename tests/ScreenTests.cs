@@ -76,7 +76,10 @@ public class ScreenTests
         Run.Do("GameManager QuitGame");
         Assert.Equal("Are you sure you want to abandon the game?", Run.Text("Dialog/body"));
         GameManager abandoned = Gm;
-        string printed = Printed("click Dialog/yesButton", "wait 3");
+        string printed = Printed("click Dialog/yesButton");
+        Assert.NotSame(abandoned, Gm);
+        Assert.False(Run.Shown("pauseScreen") || Run.Shown("gameOverScreen") || Run.Shown("uiStore"));
+        printed += Printed("wait 3");
         Assert.Contains("Photon: disconnected", printed);
         Assert.Contains("Unity Ads: showing video ad", printed);
         Assert.NotSame(abandoned, Gm);
@@ -155,8 +158,11 @@ public class ScreenTests
         ComeBackAfter(31);
         Assert.Equal("4 Credits refunded", Run.Text("Dialog/body"));
         Assert.Equal(20, CurrencyManager.instance.Credits);
+        Run.Wait(2);
+        Assert.Equal("4 Credits refunded", Run.Text("Dialog/body"));
         Run.Do("click Dialog/okButton");
         Run.Wait(3);
+        Assert.Equal("20", Run.Text("creditsLabel"));
 
         Run.PlayCards(2);
         GameManager playing = Gm;
@@ -310,8 +316,9 @@ public class ScreenTests
         Run.LoginAsGuest();
         Run.PlayCards(4);
         Assert.True(Run.Shown("boardSwapButton"));
-        Transform top = Gm.cards[0].transform, bottom = Gm.cards[2].transform;
+        Transform top = Gm.cards[0].transform, bottom = Gm.cards[2].transform, swap = Gm.boardSwapButton.transform;
         Assert.Equal(-900, bottom.localPosition.y, 1);
+        Assert.Equal(180, swap.eulerAngles.z, 1);
         Run.Do("swipe 300 300 300 800");
         Run.Wait(1);
         Assert.Equal(-900, bottom.localPosition.y, 1);
@@ -319,9 +326,11 @@ public class ScreenTests
         Run.Wait(0.6f);
         Assert.Equal(0, bottom.localPosition.y, 1);
         Assert.Equal(900, top.localPosition.y, 1);
+        Assert.Equal(0, swap.eulerAngles.z, 1);
         Run.Do("swipe 960 800 960 300");
         Run.Wait(0.6f);
         Assert.Equal(-900, bottom.localPosition.y, 1);
+        Assert.Equal(180, swap.eulerAngles.z, 1);
         Run.Do("GameManager ToggleCardsPosition");
         Run.Do("GameManager ToggleCardsPosition");
         Run.Wait(0.6f);
@@ -381,6 +390,7 @@ public class ScreenTests
         for (int i = 0; i < 3; i++)
             Run.Do("GameManager HandleStars");
         Run.Wait(1.5f);
+        Assert.True(Gm.wildCardParticle.activeInHierarchy && Gm.wildCardParticle.GetComponent<ParticleSystem>().isPlaying);
         Transform wildCard = Gm.useWildCardSprite.transform;
         Assert.True(wildCard.gameObject.activeInHierarchy);
         Quaternion before = wildCard.localRotation;

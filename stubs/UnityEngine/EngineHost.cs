@@ -71,11 +71,12 @@ public static class EngineHost
         while (Time.now < end && !quitRequested) Frame(deltaTime);
     }
 
-    /// <summary>Input; Start; Update; coroutines and invokes due; LateUpdate; end-of-frame waits; destroys; scene load.</summary>
+    /// <summary>Scene load; input; Start; Update; coroutines and invokes due; LateUpdate; end-of-frame waits; destroys.</summary>
     public static void Frame(float deltaTime = 1f / 30f)
     {
         frameCount++;
         Time.Advance(deltaTime);
+        if (pendingScene >= 0) { LoadScene(); ProcessDestroys(); }
         Input.NextFrame();
         MonoBehaviour[] bs = behaviours.ToArray();
         foreach (MonoBehaviour b in bs)
@@ -94,7 +95,6 @@ public static class EngineHost
         endOfFrame.Clear();
         inEndOfFrame = false;
         ProcessDestroys();
-        if (pendingScene >= 0) { LoadScene(); ProcessDestroys(); }
         objects.RemoveAll(g => g.destroyed);
         behaviours.RemoveAll(b => b.destroyed);
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (UnityEngine.SceneManagement): scenes are builders registered by the host, loaded at the end of a frame.
+// Stand-in for Unity's engine (UnityEngine.SceneManagement): scenes are builders registered by the host, loaded at the start of the next frame.
 namespace UnityEngine.SceneManagement;
 
 public struct Scene
@@ -18,7 +18,7 @@ public static class SceneManager
 
     static int IndexOf(string name) => EngineHost.scenes.FindIndex(s => s.Key == name);
 
-    /// <summary>The load happens at the end of the current frame; isDone once it has.</summary>
+    /// <summary>The load happens at the start of the next frame; isDone once it has.</summary>
     static AsyncOperation Queue(int index, string what)
     {
         if (index < 0 || index >= EngineHost.scenes.Count)
