@@ -124,7 +124,10 @@ public class CardCell : MonoBehaviour
         else
         {
             wildCardSprite.transform.localPosition = Vector3.zero;
-            ballNumberLabel.text = string.Empty;
+            if (isWildCard)
+            {
+                ballNumberLabel.text = string.Empty;
+            }
         }
     }
     public void GiveRandomInstantWin()

@@ -75,6 +75,8 @@ public class Dialog : MonoBehaviour
         NGUITools.SetActive(yesButton, false);
         NGUITools.SetActive(noButton, false);
         NGUITools.SetActive(loadingScreen, false);
+        showingLoading = false;
+        AdsManager.instance.HideNativeAd();
     }
 
     private void ShowDialog()
@@ -136,7 +138,6 @@ public class Dialog : MonoBehaviour
     public void HideLoading()
     {
         HideDialog();
-        // HideDialog leaves showingLoading untouched, so only this method clears it.
         showingLoading = false;
         AdsManager.instance.HideNativeAd();
     }

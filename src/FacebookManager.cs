@@ -250,8 +250,10 @@ public class FacebookManager : MonoBehaviour
 		WWW www = new WWW(url);
 		yield return www;
 
-		// Assigned once the download completes, whether it succeeded or failed.
-		profilePic = www.texture;
+		// Assigned only when the download succeeded.
+		if (String.IsNullOrEmpty(www.error))
+			profilePic = www.texture;
+		www.Dispose();
 	}
 
 
@@ -339,16 +341,11 @@ public class FacebookManager : MonoBehaviour
 
 		if (String.IsNullOrEmpty(result.Error))
 		{
-			// Android reads the back buffer directly. iOS writes a file to persistentDataPath and
-			// reads it back.
+			// Android reads the back buffer at the end of the frame. iOS writes a file to
+			// persistentDataPath and reads it back.
 			if (Game.currentPlantform == CurrentPlantform.Android)
 			{
-				Texture2D screenTex = new Texture2D(Screen.width, Screen.height
-									, TextureFormat.RGB24, false);
-				screenTex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
-				screenTex.Apply();
-
-				ShareScreenShot(screenTex);
+				StartCoroutine(ShareBackBufferScreenshot());
 			}
 			else if (Game.currentPlantform == CurrentPlantform.Ios)
 			{
@@ -356,6 +353,19 @@ public class FacebookManager : MonoBehaviour
 				StartCoroutine(ShareCapturedScreenshot());
 			}
 		}
+	}
+
+	IEnumerator ShareBackBufferScreenshot()
+	{
+		// ReadPixels reads the screen only inside the drawing frame.
+		yield return new WaitForEndOfFrame();
+
+		Texture2D screenTex = new Texture2D(Screen.width, Screen.height
+							, TextureFormat.RGB24, false);
+		screenTex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+		screenTex.Apply();
+
+		ShareScreenShot(screenTex);
 	}
 
 	IEnumerator ShareCapturedScreenshot()
@@ -376,6 +386,7 @@ public class FacebookManager : MonoBehaviour
 	void ShareScreenShot(Texture2D screenShot)
 	{
 		byte[] bytes = screenShot.EncodeToPNG();
+		Destroy(screenShot);
 
 		var wwwForm = new WWWForm();
 		wwwForm.AddBinaryData("image", bytes, "ScreenShot.png");

@@ -271,6 +271,11 @@ public class GameManager : MonoBehaviour
         PlayFabManager.OnLinkedToFacebookEvent -= OnLinkedToFacebook;
     }
 
+    void OnDestroy()
+    {
+        AdsManager.OnRewarded -= OnWatchedRewardVideo;
+    }
+
     void Awake()
     {
         // Only the first instance is kept and starts Photon after 1 second. Any later copy
@@ -722,6 +727,7 @@ public class GameManager : MonoBehaviour
 
     void OnBoostersUpdated(int boosters, bool isIncrement)
     {
+        curBoostersVal = int.Parse(boostersLabel.text);
         boostersLabel.text = boosters.ToString();
 
         if (curBoostersVal > 0)
@@ -832,8 +838,8 @@ public class GameManager : MonoBehaviour
     {
         doubleRewardPanel.SetActive(false);
         AdsManager.instance.ShowRewardVideo();
-        // The handler unsubscribes itself when it fires, so each request is paired with at most
-        // one reward callback.
+        // The handler unsubscribes itself when it fires, or when this GameManager is destroyed, so
+        // each request is paired with at most one reward callback.
         AdsManager.OnRewarded += OnWatchedRewardVideo;
         Invoke("InitRewards", 0.01f);
         FacebookManager.instance.LogEvent("GetDoubleReward");

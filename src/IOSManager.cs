@@ -85,8 +85,8 @@ public partial class IOSManager : MonoBehaviour {
     float GetiOSVersion()
     {
 #if UNITY_IOS
-		string version = GetDeviceOSVersion();
-		return Single.Parse(version);
+		string[] version = GetDeviceOSVersion().Split('.');
+		return Single.Parse(version.Length > 1 ? version[0] + "." + version[1] : version[0], System.Globalization.CultureInfo.InvariantCulture);
 #endif
 		return 0f;
     }

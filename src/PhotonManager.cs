@@ -305,7 +305,7 @@ public class PhotonManager : Photon.PunBehaviour
 
         if (isMasterClient)
         {
-            if (PlayFabManager.instance.leaderboardAroundPlayer.Count == 0 || PlayFabManager.instance.leaderboardAroundPlayer == null)
+            if (PlayFabManager.instance.leaderboardAroundPlayer == null || PlayFabManager.instance.leaderboardAroundPlayer.Count == 0)
             {
                 // Remove Ai Players
                 for (int i = 0; i < GameManager.instance.players.Count; i++)

@@ -715,7 +715,7 @@ public class PlayFabManager : MonoBehaviour {
 		var request = new GetUserDataRequest () {Keys = null};
 
 		PlayFabClientAPI.GetUserData(request, (result) => {
-			Debug.Log("Got user data: " + result.Data.Count);
+			Debug.Log("Got user data: " + (result.Data != null ? result.Data.Count : 0));
 			// An empty data set is treated as a failed sync, and retrying restarts from scene 0.
 			if (result.Data == null || result.Data.Count == 0) {
 				Debug.Log("No user data available");
@@ -999,7 +999,7 @@ public class PlayFabManager : MonoBehaviour {
 		};
 
 		PlayFabClientAPI.GetUserData (request, (result) => {
-			Debug.Log("GetOneSignalIDFromPlayFabID Got user data: " + result.Data.Count);
+			Debug.Log("GetOneSignalIDFromPlayFabID Got user data: " + (result.Data != null ? result.Data.Count : 0));
 			if (result.Data == null || result.Data.Count == 0) {
 				Debug.Log("No user data available");
 			} else {

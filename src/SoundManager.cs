@@ -75,8 +75,7 @@ public class SoundManager : MonoBehaviour
         if (sfxSource != null && clip != null && PreferenceManager.isSFXEnabled)
         {
             sfxSource.ignoreListenerVolume = true;
-            sfxSource.PlayOneShot(clip);
-            sfxSource.volume = volume;
+            sfxSource.PlayOneShot(clip, volume);
         }
     }
 

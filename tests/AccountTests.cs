@@ -283,6 +283,7 @@ public class AccountTests
         });
         Assert.Single(Regex.Matches(output, "Facebook notification to 100000000000002: Greetings Alice. Let's play Bingo"));
         Assert.Contains("Facebook photo posted by 100000000000001", output);
+        Assert.DoesNotContain("ReadPixels", output);
 
         Run.Start("--platform", "IPhonePlayer");
         LoginToFacebook();

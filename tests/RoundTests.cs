@@ -416,9 +416,9 @@ public class RoundTests
         }
         Assert.Equal(5, card.cells.Count(c => c.cellValue > 60 && c.myIndex >= 20));
 
-        int ball = card.myCells[0];
+        int ball = card.myCells[0], coin = card.myCells[1];
         CardCell centre = card.cells.Single(c => c.myIndex == 12);
-        Draw(new[] { ball });
+        Draw(new[] { ball, coin });
         WaitFor(() => Gm.currentGameState == InGameState.GameScene);
         Tap(1, centre.cellValue);
         Assert.Equal(-1, card.myCells[12]);
@@ -434,6 +434,14 @@ public class RoundTests
         Run.Wait(2.5f);
         Assert.Equal("1", Data("playerXP"));
         Assert.False(Gm.star2Clip.activeSelf);
+
+        // A booster placed without its animation keeps the number, so the tap still applies it.
+        Run.Do("Card_1/Cell_" + coin + " SetWildCard CoinReward");
+        Assert.Equal(coin.ToString(), Run.Text("Card_1/Cell_" + coin + "/ballNumberLabel"));
+        WaitForBalls(new[] { coin });
+        Tap(1, coin);
+        Assert.True(card.canClaimWildCardCoinReward);
+        Run.NoExceptions();
     }
 
     [Fact]

@@ -17,8 +17,11 @@ public class Texture2D : Object
     {
         this.width = width; this.height = height; name = "";
     }
-    /// <summary>Nothing is rendered here: the pixels stay blank.</summary>
-    public void ReadPixels(Rect source, int destX, int destY) { }
+    /// <summary>Nothing is rendered here: the pixels stay blank. Outside the end of the frame there is no frame buffer to read, as in Unity.</summary>
+    public void ReadPixels(Rect source, int destX, int destY)
+    {
+        if (!EngineHost.inEndOfFrame) Debug.LogError("ReadPixels was called outside the drawing frame: the frame buffer can't be read");
+    }
     public void Apply() { }
     /// <summary>Takes the size of a PNG image; false for anything else.</summary>
     public bool LoadImage(byte[] data)

@@ -22,7 +22,7 @@ public static class EngineHost
     internal static readonly List<AsyncOperation> pendingOps = new();
     internal static int pendingScene = -1, defer;
     internal static Scene activeScene;
-    static bool inEndOfFrame;
+    internal static bool inEndOfFrame;
 
     public static int frameCount;
     public static bool quitRequested;
