@@ -1659,8 +1659,8 @@ public class GameManager : MonoBehaviour
         initTablePos = TABLEITEMOFFSET;
         for (int i = 0; i < players.Count; i++)
         {
-            float z = initTablePos - TABLEITEMOFFSET;
-            players[i].transform.localPosition = new Vector3(0, z, 0);
+            float y = initTablePos - TABLEITEMOFFSET;
+            players[i].transform.localPosition = new Vector3(0, y, 0);
             initTablePos -= TABLEITEMOFFSET;
         }
     }

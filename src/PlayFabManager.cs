@@ -969,7 +969,7 @@ public class PlayFabManager : MonoBehaviour {
 	}
 
 	public string GetPlayerBelowMeFromLeaderboard(){
-		string aboveMePlayFabId = string.Empty;
+		string belowMePlayFabId = string.Empty;
 
 		if (leaderboardAroundPlayer != null && leaderboardAroundPlayer.Count > 0) {
 			PlayerLeaderboardEntry localPlayer = leaderboardAroundPlayer.Find (c => c.PlayFabId == playFabID);
@@ -978,14 +978,14 @@ public class PlayFabManager : MonoBehaviour {
 				// Leaderboard positions grow downward in rank, so Position + 1 is the next
 				// lower-ranked entry. The result is empty when the local player or that neighbour
 				// is absent.
-				PlayerLeaderboardEntry onboveMePlayer = leaderboardAroundPlayer.Find (c => c.Position == localPlayer.Position+1);
+				PlayerLeaderboardEntry belowMePlayer = leaderboardAroundPlayer.Find (c => c.Position == localPlayer.Position+1);
 
-				if (onboveMePlayer != null) {
-					aboveMePlayFabId = onboveMePlayer.PlayFabId;
+				if (belowMePlayer != null) {
+					belowMePlayFabId = belowMePlayer.PlayFabId;
 				}
 			}
 		}
-		return aboveMePlayFabId;
+		return belowMePlayFabId;
 
 	}
 
@@ -1049,11 +1049,11 @@ public class PlayFabManager : MonoBehaviour {
 		PlayerLeaderboardEntry localPlayer = leaderboardAroundPlayer.Find (c => c.PlayFabId == playFabID);
 		// Position - 1 is the next higher-ranked entry. The result is empty if either the local
 		// player or that entry is missing.
-		PlayerLeaderboardEntry onboveMePlayer = localPlayer == null ? null : leaderboardAroundPlayer.Find (c => c.Position == localPlayer.Position-1);
-		if (onboveMePlayer == null) {
+		PlayerLeaderboardEntry aboveMePlayer = localPlayer == null ? null : leaderboardAroundPlayer.Find (c => c.Position == localPlayer.Position-1);
+		if (aboveMePlayer == null) {
 
 		} else {
-			aboveMePlayFabId = onboveMePlayer.PlayFabId;
+			aboveMePlayFabId = aboveMePlayer.PlayFabId;
 		} 
 		return aboveMePlayFabId;
 	}
