@@ -89,8 +89,7 @@ public class AICard : MonoBehaviour {
 
         // The same ranges are returned as arrays so the card can be stored and later rebuilt with
         // the other overload.
-        AICardData ai_Card_Data = new AICardData(range1.ToArray(), range2.ToArray(), range3.ToArray(), range4.ToArray(), range5.ToArray());
-        return ai_Card_Data;
+        return new AICardData(range1.ToArray(), range2.ToArray(), range3.ToArray(), range4.ToArray(), range5.ToArray());
     }
 
     /// <summary>
@@ -117,8 +116,7 @@ public class AICard : MonoBehaviour {
         // After a bingo is reached no further cells are marked. This freezes the card's state.
         if (cardCells.Contains(ballNum) && completedBingo == false) {
 
-            int id = -1;
-            id = cardCells.FindIndex(c => c == ballNum);
+            int id = cardCells.FindIndex(c => c == ballNum);
             if (id >= 0) {
                 tickedCells[id] = -1;
             }
@@ -316,10 +314,8 @@ public class AICard : MonoBehaviour {
         // that count, so they are gathered and ordered by priority.
         bingoRunTypes.Sort((x, y) => x.val.CompareTo(y.val));
 
-        List<BingoRunType> runList = new List<BingoRunType>();
-
         BingoRunType bingo = bingoRunTypes.Last();
-        runList = bingoRunTypes.FindAll(x => x.val == bingo.val);
+        List<BingoRunType> runList = bingoRunTypes.FindAll(x => x.val == bingo.val);
         runList.Sort((x, y) => x.priority.CompareTo(y.priority));
         type = runList.Last().type;
         return runList.Last().val;

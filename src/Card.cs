@@ -63,7 +63,7 @@ public class Card : MonoBehaviour
         for (int i = 0; i < 15; i++)
         {
             range1[i] = i + 1;
-            range2[i] = 15 + i + 1; ;
+            range2[i] = 15 + i + 1;
             range3[i] = 30 + i + 1;
             range4[i] = 45 + i + 1;
             range5[i] = 60 + i + 1;
@@ -259,15 +259,13 @@ public class Card : MonoBehaviour
     /// </summary>
     private int GetRandomUnusedCell()
     {
-        int random = 0;
         var unusedCells = cells.FindAll(c => c.ticked == false && c.hasBooster == false);
         if (unusedCells.Count == 0)
         {
             return -1;
         }
         var cell = unusedCells[UnityEngine.Random.Range(0, unusedCells.Count)];
-        random = cell.myIndex;
-        return random;
+        return cell.myIndex;
 
     }
     /// <summary>

@@ -131,15 +131,13 @@ public class FacebookManager : MonoBehaviour
 			{
 				Debug.Log("First Index: " + destIndex);
 
-				var xx = uri.Query;
-
 				string reqStr = string.Empty;
 
 				string[] reqIDs = new string[] { };
 
 				// uri.Query keeps its leading "?", so a first pair reads "?request_ids=..." and is
 				// still matched by Contains.
-				string[] arr = xx.Split(new string[] { "&" }, StringSplitOptions.None);
+				string[] arr = uri.Query.Split(new string[] { "&" }, StringSplitOptions.None);
 				Debug.Log("arr: " + arr.Length);
 				for (int i = 0; i < arr.Length; i++)
 				{
@@ -147,7 +145,7 @@ public class FacebookManager : MonoBehaviour
 					if (str.Contains("request_ids"))
 					{
 						str = str.Replace("request_ids=", string.Empty);
-						reqStr = str.ToString();
+						reqStr = str;
 						reqIDs = reqStr.Split(new string[] { "%2C" }, StringSplitOptions.None);
 						break;
 					}
@@ -412,9 +410,7 @@ public class FacebookManager : MonoBehaviour
 			if (result != null && result.To != null)
 			{
 				
-                List<String> facebookIDs = new List<String>();
-				
-				facebookIDs = result.To.ToList();
+                List<String> facebookIDs = result.To.ToList();
 				
 				Debug.Log("Invite Success " + facebookIDs.Count );
 

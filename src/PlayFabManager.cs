@@ -1036,11 +1036,11 @@ public class PlayFabManager : MonoBehaviour {
 		UpdateUserData ("gamePlayed", gamesPlayed.ToString (), UserDataPermission.Private);
 	}
 	public void UpdateCardsPlayed(int cardsCount){
-		cardsPlayed += cardsCount;;
+		cardsPlayed += cardsCount;
 		UpdateUserData ("cardsPlayed", cardsPlayed.ToString (), UserDataPermission.Private);
 	}
 	public void UpdateCoinsSpent(int coinsCount){
-		coinsSpent += coinsCount;;
+		coinsSpent += coinsCount;
 		UpdateUserData ("coinsSpent", coinsSpent.ToString (), UserDataPermission.Private);
 	}
 

@@ -122,10 +122,9 @@ public class TwitterManager : MonoBehaviour {
 	/// </summary>
 	public void WebTweet () {
         string catchPhrase = "Hey check this " + gameName + " out ";
-        string Message = catchPhrase;
         // The whole text, including newlines and the hashtag sign, is URL-escaped into the text
         // parameter.
-        string tweetPage = TWITTER_ADDRESS + "?text=" + WWW.EscapeURL(Message + "\n#" + hashTag + "\nGet the Game:\n" + appStoreBitlyLink);
+        string tweetPage = TWITTER_ADDRESS + "?text=" + WWW.EscapeURL(catchPhrase + "\n#" + hashTag + "\nGet the Game:\n" + appStoreBitlyLink);
         string jsCallBackBefore = "window.open(\"";
         string jsCallBackAfter = "\")";
 
