@@ -129,7 +129,7 @@ public class Dialog : MonoBehaviour
         ShowDialog();
         // showingDialog is also true while loading, so use this flag to tell the two apart.
         showingLoading = true;
-        // The native ad is tied to the overlay and is hidden again in HideLoading.
+        // The native ad is tied to the overlay and is hidden again in HideDialog.
         AdsManager.instance.ShowNativeAd();
         NGUITools.SetActive(loadingScreen, true);
         loadingText.text = status;
@@ -138,8 +138,6 @@ public class Dialog : MonoBehaviour
     public void HideLoading()
     {
         HideDialog();
-        showingLoading = false;
-        AdsManager.instance.HideNativeAd();
     }
 
     public void UpdateLoadingScreenText(string status)
